@@ -88,7 +88,7 @@ public class ClsTransacciones {
                 dbUser.IdProceso = null;
 
             if (idUsuario != 0)
-                db.Entry(dbUser).State = System.Data.EntityState.Modified;
+                db.Entry(dbUser).State = System.Data.Entity.EntityState.Modified;
             else
                 db.tUsuarios.Add(dbUser);
 
@@ -244,7 +244,7 @@ public class ClsTransacciones {
             dbNoticia.FechaPublicacion = DateTime.Now.Date;
 
             if (idNoticia != 0) {
-                db.Entry(dbNoticia).State = System.Data.EntityState.Modified;
+                db.Entry(dbNoticia).State = System.Data.Entity.EntityState.Modified;
             }
             else {
                 db.tNoticias.Add(dbNoticia);
@@ -300,7 +300,7 @@ public class ClsTransacciones {
             dbPagina.IdUsuario = Convert.ToInt16(HttpContext.Current.Session["IdUsuario"]);
 
             if (idPagina != 0) {
-                db.Entry(dbPagina).State = System.Data.EntityState.Modified;
+                db.Entry(dbPagina).State = System.Data.Entity.EntityState.Modified;
             }
             else {
                 db.tPaginas_Relacionadas.Add(dbPagina);
@@ -428,7 +428,7 @@ public class ClsTransacciones {
             dbDocumento.NombreDocumento = nombreDocumento;
             dbDocumento.IdCategoria = idCategoria;
             dbDocumento.Derogado = false;
-            db.Entry(dbDocumento).State = System.Data.EntityState.Modified;
+            db.Entry(dbDocumento).State = System.Data.Entity.EntityState.Modified;
             SaveChanges();
         }
     }
@@ -507,7 +507,7 @@ public class ClsTransacciones {
 
         tSolicitudes dbSolicitud = db.tSolicitudes.Find(idSolicitud);
         dbSolicitud.IdEstatus = idEstatusDoc;
-        db.Entry(dbSolicitud).State = System.Data.EntityState.Modified;
+        db.Entry(dbSolicitud).State = System.Data.Entity.EntityState.Modified;
         SaveChanges();
 
         //Manda correo avisando del Estatus Actual de la Solicitud.
@@ -560,7 +560,7 @@ public class ClsTransacciones {
             documento.MimeFormato = formato.ContentType;
             documento.ExtensionFormato = formato.FileName.Split('.')[formato.FileName.Split('.').Length - 1];
 
-            db.Entry(documento).State = System.Data.EntityState.Modified;
+            db.Entry(documento).State = System.Data.Entity.EntityState.Modified;
 
             SaveChanges();
         }
@@ -576,7 +576,7 @@ public class ClsTransacciones {
             documento.MimeFormato = null;
             documento.ExtensionFormato = null;
 
-            db.Entry(documento).State = System.Data.EntityState.Modified;
+            db.Entry(documento).State = System.Data.Entity.EntityState.Modified;
 
             SaveChanges();
         }
@@ -758,7 +758,7 @@ public class ClsTransacciones {
             dbTipo.Descripcion = descripcionTipoRecordatorio;
 
             if (idTipo != 0) {
-                db.Entry(dbTipo).State = System.Data.EntityState.Modified;
+                db.Entry(dbTipo).State = System.Data.Entity.EntityState.Modified;
             }
             else {
                 db.tTiposRecordatorios.Add(dbTipo);
@@ -831,7 +831,7 @@ public class ClsTransacciones {
             }
 
             if (idRecordatorio != 0)
-                db.Entry(dbRecordatorio).State = System.Data.EntityState.Modified;
+                db.Entry(dbRecordatorio).State = System.Data.Entity.EntityState.Modified;
             else
                 db.tRecordatorios.Add(dbRecordatorio);
 
@@ -887,7 +887,7 @@ public class ClsTransacciones {
 
         dbRecordatorio.Activa = !dbRecordatorio.Activa;
 
-        db.Entry(dbRecordatorio).State = System.Data.EntityState.Modified;
+        db.Entry(dbRecordatorio).State = System.Data.Entity.EntityState.Modified;
 
         SaveChanges();
     }
@@ -939,7 +939,7 @@ public class ClsTransacciones {
 
         dbRecordatorio.Adjunto = null;
 
-        db.Entry(dbRecordatorio).State = System.Data.EntityState.Modified;
+        db.Entry(dbRecordatorio).State = System.Data.Entity.EntityState.Modified;
 
         SaveChanges();
 
