@@ -1,0 +1,62 @@
+//Las pruebas comparten HttpContext.Current y la base: una a la vez
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SistemaCtrlDoctos.Pruebas {
+    using System;
+    using System.IO;
+    using System.Text;
+    using System.Web;
+    using System.Web.Hosting;
+    using System.Web.SessionState;
+
+    //Petición en proceso con sesión, como la que reciben las páginas; con archivo, su cuerpo es multipart
+    class Contexto : SimpleWorkerRequest {
+        private readonly byte[] cuerpo;
+
+        //La configuración se lee como en el sitio: Web.config de la carpeta de la aplicación
+        static Contexto() {
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
+        }
+
+        private readonly string tipo;
+
+        private Contexto(byte[] cuerpo, string tipo) : base("Default.aspx", "", new StringWriter()) {
+            this.cuerpo = cuerpo;
+            this.tipo = tipo;
+        }
+
+        public override string GetHttpVerbName() => cuerpo == null ? "GET" : "POST";
+
+        public override byte[] GetPreloadedEntityBody() => cuerpo;
+
+        public override bool IsEntireEntityBodyIsPreloaded() => true;
+
+        public override string GetKnownRequestHeader(int index) {
+            if (index == HeaderContentType) return tipo;
+            if (index == HeaderContentLength) return cuerpo?.Length.ToString();
+            return base.GetKnownRequestHeader(index);
+        }
+
+        //Inicia una petición del usuario dado; devuelve el archivo subido si se da su contenido
+        public static HttpPostedFile Iniciar(object idUsuario, string nombreArchivo = null, byte[] contenido = null, string mime = "application/pdf") {
+            byte[] cuerpo = null;
+            if (contenido != null) {
+                var ms = new MemoryStream();
+                byte[] cabecera = Encoding.UTF8.GetBytes("--lim\r\nContent-Disposition: form-data; name=\"archivo\"; filename=\"" + nombreArchivo + "\"\r\nContent-Type: " + mime + "\r\n\r\n");
+                ms.Write(cabecera, 0, cabecera.Length);
+                ms.Write(contenido, 0, contenido.Length);
+                byte[] fin = Encoding.UTF8.GetBytes("\r\n--lim--\r\n");
+                ms.Write(fin, 0, fin.Length);
+                cuerpo = ms.ToArray();
+            }
+            var ctx = new HttpContext(new Contexto(cuerpo, "multipart/form-data; boundary=lim"));
+            SessionStateUtility.AddHttpSessionStateToContext(ctx, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            ctx.Session["IdUsuario"] = idUsuario;
+            HttpContext.Current = ctx;
+            return contenido == null ? null : ctx.Request.Files[0];
+        }
+    }
+}
