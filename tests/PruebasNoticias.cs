@@ -18,6 +18,7 @@ namespace SistemaCtrlDoctos.Pruebas {
 
         [Fact]
         public void EdicionSinImagenYCincoMasRecientes() {
+            Contexto.Iniciar(1);
             var objT = new ClsTransacciones();
             for (int i = 1; i <= 6; i++) objT.guardarNoticia(0, "Noticia " + i, "", Contexto.Iniciar(1, "foto.png", new byte[] { (byte)i }, "image/png"));
             string[] listado = objT.listadoNoticias();
