@@ -15,14 +15,17 @@ namespace SistemaCtrlDoctos.Pruebas {
 
         //La configuración se lee como en el sitio: Web.config de la carpeta de la aplicación
         static Contexto() {
-            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+            AppDomain.CurrentDomain.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory + "/");
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
         }
 
         private readonly string tipo;
 
-        private Contexto(byte[] cuerpo, string tipo) : base("Default.aspx", "", new StringWriter()) {
+        //Lo que la petición escribe en la respuesta: encabezados y cuerpo
+        public static StringWriter Salida;
+
+        private Contexto(byte[] cuerpo, string tipo) : base("Default.aspx", "", Salida = new StringWriter()) {
             this.cuerpo = cuerpo;
             this.tipo = tipo;
         }
@@ -32,6 +35,12 @@ namespace SistemaCtrlDoctos.Pruebas {
         public override byte[] GetPreloadedEntityBody() => cuerpo;
 
         public override bool IsEntireEntityBodyIsPreloaded() => true;
+
+        public override void SendKnownResponseHeader(int index, string value) => Salida.WriteLine(GetKnownResponseHeaderName(index) + ": " + value);
+
+        public override void SendUnknownResponseHeader(string name, string value) => Salida.WriteLine(name + ": " + value);
+
+        public override void SendResponseFromMemory(byte[] data, int length) => Salida.Write(Encoding.UTF8.GetString(data, 0, length));
 
         public override string GetKnownRequestHeader(int index) {
             if (index == HeaderContentType) return tipo;

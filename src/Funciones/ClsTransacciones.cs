@@ -590,7 +590,7 @@ public class ClsTransacciones {
         HttpContext.Current.Session["idDoc"] = dbSolicitud.IdDocumento;
         byte[] bytes = dbSolicitud.Documento;
 
-        string physicalPath = HttpContext.Current.Request.PhysicalApplicationPath + "PDFTemp\\";
+        string physicalPath = HttpContext.Current.Request.PhysicalApplicationPath + "PDFTemp/";
         String strFileName = dbSolicitud.tDocumentos.NombreDocumento + "- Rev. " +dbSolicitud.NoRevision+ ".pdf";
 
         if (System.IO.Directory.Exists(physicalPath))
@@ -691,12 +691,11 @@ public class ClsTransacciones {
             //instancia el cliente smtp
             System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
             //configura el cliente
-            smtp.Host = "smtp.gmail.com";
-            smtp.EnableSsl = true;
+            smtp.Host = System.Configuration.ConfigurationManager.AppSettings["servidorCorreo"];
+            smtp.EnableSsl = Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["sslCorreo"]);
             System.Net.NetworkCredential NetworkCred = new System.Net.NetworkCredential(correoRemitente, passwordRemitente);
-            smtp.UseDefaultCredentials = true;
             smtp.Credentials = NetworkCred;
-            smtp.Port = 587;
+            smtp.Port = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["puertoCorreo"]);
             //enviar mail
             smtp.Send(mm);
         }
