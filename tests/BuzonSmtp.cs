@@ -39,7 +39,7 @@ namespace SistemaCtrlDoctos.Pruebas {
                         escritor.WriteLine("354 datos");
                         while ((linea = lector.ReadLine()) != ".")
                             if (linea.StartsWith("Subject: ")) Asuntos.Add(linea.Substring(9));
-                        lock (Destinatarios) Destinatarios.Add(para);
+                        Destinatarios.Add(para);
                         para = new List<string>();
                     }
                     if (orden == "QUIT") {

@@ -20,14 +20,19 @@ namespace SistemaCtrlDoctos.Pruebas {
             AppDomain.CurrentDomain.SetData(".:!MonoAspNetHostedApp!:.", "yes");
         }
 
-        private readonly string tipo;
-
         //Lo que la petición escribe en la respuesta: encabezados y cuerpo
         public static StringWriter Salida;
 
-        private Contexto(byte[] cuerpo, string tipo) : base("Default.aspx", "", Salida = new StringWriter()) {
+        private Contexto(byte[] cuerpo) : base("Default.aspx", "", Salida = new StringWriter()) {
             this.cuerpo = cuerpo;
-            this.tipo = tipo;
+        }
+
+        //La respuesta de una descarga lleva el tipo, el nombre del archivo y su contenido
+        public static void ComprobarDescarga(string mime, string nombreArchivo, string contenido) {
+            string salida = Salida.ToString();
+            Xunit.Assert.Contains("Content-Type: " + mime, salida);
+            Xunit.Assert.Contains("filename=" + nombreArchivo, salida);
+            Xunit.Assert.EndsWith(contenido, salida);
         }
 
         public override string GetHttpVerbName() => cuerpo == null ? "GET" : "POST";
@@ -43,7 +48,7 @@ namespace SistemaCtrlDoctos.Pruebas {
         public override void SendResponseFromMemory(byte[] data, int length) => Salida.Write(Encoding.UTF8.GetString(data, 0, length));
 
         public override string GetKnownRequestHeader(int index) {
-            if (index == HeaderContentType) return tipo;
+            if (index == HeaderContentType) return "multipart/form-data; boundary=lim";
             if (index == HeaderContentLength) return cuerpo?.Length.ToString();
             return base.GetKnownRequestHeader(index);
         }
@@ -60,7 +65,7 @@ namespace SistemaCtrlDoctos.Pruebas {
                 ms.Write(fin, 0, fin.Length);
                 cuerpo = ms.ToArray();
             }
-            var ctx = new HttpContext(new Contexto(cuerpo, "multipart/form-data; boundary=lim"));
+            var ctx = new HttpContext(new Contexto(cuerpo));
             SessionStateUtility.AddHttpSessionStateToContext(ctx, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             ctx.Session["IdUsuario"] = idUsuario;

@@ -48,10 +48,7 @@ namespace SistemaCtrlDoctos.Pruebas {
 
             objT.guardarFormatoAdjunto(id, Contexto.Iniciar(1, "formato.v2.docx", Encoding.ASCII.GetBytes("formato"), "application/msword"));
             objT.descargarFormato(idSolicitud);
-            string salida = Contexto.Salida.ToString();
-            Assert.Contains("Content-Type: application/msword", salida);
-            Assert.Contains("filename=Manual.docx", salida);
-            Assert.EndsWith("formato", salida);
+            Contexto.ComprobarDescarga("application/msword", "Manual.docx", "formato");
             objT.eliminarFormatoAdjunto(id);
             var documento = new Control_DocumentosEntities().tDocumentos.Find(id);
             Assert.Null(documento.Formato ?? (object)documento.MimeFormato ?? documento.ExtensionFormato);

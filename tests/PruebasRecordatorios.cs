@@ -36,10 +36,7 @@ namespace SistemaCtrlDoctos.Pruebas {
             int id = new Control_DocumentosEntities().tRecordatorios.Max(r => r.IdRecordatorio);
             Assert.Equal(new[] { "Junta", "Semanal", "si", "Mensaje", usuarios, "1", "Lunes" }, objT.datosRecordatorio(id));
             objT.descargarAdjunto(id);
-            string salida = Contexto.Salida.ToString();
-            Assert.Contains("Content-Type: text/plain", salida);
-            Assert.Contains("filename=acta.txt", salida);
-            Assert.EndsWith("acta", salida);
+            Contexto.ComprobarDescarga("text/plain", "acta.txt", "acta");
             objT.ActivarDesactivar(id);
             Assert.False(new Control_DocumentosEntities().tRecordatorios.Find(id).Activa);
             objT.eliminarAdjunto(id);
