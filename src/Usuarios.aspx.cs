@@ -56,9 +56,14 @@ namespace SistemaCtrlDoctos {
             }
         }
         
-        [System.Web.Services.WebMethod()]
+        [System.Web.Services.WebMethod(EnableSession = true)]
         public static string[] datosUsuario(int idUsuario) {
             ClsTransacciones objT = new ClsTransacciones();
+            //Como en Page_Load, solo un usuario RD
+            if (((HttpContext.Current.Session["IdUsuario"] == null) 
+                        || (objT.infoUsuarioDisplay((int)HttpContext.Current.Session["IdUsuario"])[2] != "RD"))) {
+                return null;
+            }
             return objT.infoUsuarioEdicion(idUsuario);
         }
         

@@ -43,12 +43,12 @@ namespace SistemaCtrlDoctos.Pruebas {
             var objT = new ClsTransacciones();
             Assert.Equal(new[] { id.ToString(), "DOC-A", "Proc-Doc-DOC-A", "No existe una versión autorizada.", "1" }, objT.datosDocumentoPorCodigo("DOC-A"));
             Assert.False(objT.solicitudCerrada(id));
-            objT.actualizarDocumento(id, "Manual", 2);
-            Assert.Equal(new[] { "Manual", "2" }, new ClsTransacciones().datosDocumentoPorCodigo("DOC-A").Skip(2).Where((d, i) => i != 1));
+            objT.actualizarDocumento(id, "Manual/1", 2);
+            Assert.Equal(new[] { "Manual-1", "2" }, new ClsTransacciones().datosDocumentoPorCodigo("DOC-A").Skip(2).Where((d, i) => i != 1));
 
             objT.guardarFormatoAdjunto(id, Contexto.Iniciar(1, "formato.v2.docx", Encoding.ASCII.GetBytes("formato"), "application/msword"));
             objT.descargarFormato(idSolicitud);
-            Contexto.ComprobarDescarga("application/msword", "Manual.docx", "formato");
+            Contexto.ComprobarDescarga("application/msword", "Manual-1.docx", "formato");
             objT.eliminarFormatoAdjunto(id);
             var documento = new Control_DocumentosEntities().tDocumentos.Find(id);
             Assert.Null(documento.Formato ?? (object)documento.MimeFormato ?? documento.ExtensionFormato);

@@ -58,7 +58,9 @@ namespace SistemaCtrlDoctos.Pruebas {
             var datos = new ClsTransacciones().datosRecordatorio(id);
             Assert.Equal(new[] { "Diario", "no", usuarios }, new[] { datos[1], datos[2], datos[4] });
             Assert.Null(datos[6]);
-            Assert.False(objT.guardarRecordatorio(0, "Sin destinatarios", "Diario", sinAdjunto, "", "", 1, ""));
+            //Sin destinatarios también se guarda
+            Assert.True(objT.guardarRecordatorio(id, "Sin destinatarios", "Diario", sinAdjunto, "", "", 1, ""));
+            Assert.Equal(new[] { "Sin destinatarios", "" }, new ClsTransacciones().datosRecordatorio(id).Where((d, i) => i == 0 || i == 4));
         }
     }
 }

@@ -54,6 +54,9 @@ namespace SistemaCtrlDoctos.Pruebas {
             //Un usuario que no es RD no entra a Usuarios.aspx
             Assert.EndsWith("/Usuarios.aspx", Entrar(rfc, "clave").Headers.Location.ToString());
             Assert.EndsWith("/Default.aspx", Obtener("Usuarios.aspx").Headers.Location.ToString());
+            //Ni sus datos por el método de la página
+            json = new StringContent("{\"idUsuario\":1}", Encoding.UTF8, "application/json");
+            Assert.Equal("{\"d\":null}", cliente.PostAsync("Usuarios.aspx/datosUsuario", json).Result.Content.ReadAsStringAsync().Result);
         }
     }
 }

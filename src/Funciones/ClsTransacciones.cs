@@ -361,7 +361,8 @@ public class ClsTransacciones {
         try {
 
             if (idDocumento == 0) {
-                guardarDocumento(codigo, nombre, idCategoria);
+                if (!guardarDocumento(codigo, nombre, idCategoria))
+                    return false;
                 idDocumento = ultimoDocumento();
             }
 
@@ -425,7 +426,7 @@ public class ClsTransacciones {
         tDocumentos dbDocumento = db.tDocumentos.Find(idDocumento);
 
         if (dbDocumento != null) {
-            dbDocumento.NombreDocumento = nombreDocumento;
+            dbDocumento.NombreDocumento = nombreDocumento.Replace('\\', '-').Replace('/', '-');
             dbDocumento.IdCategoria = idCategoria;
             dbDocumento.Derogado = false;
             db.Entry(dbDocumento).State = System.Data.Entity.EntityState.Modified;
@@ -433,12 +434,14 @@ public class ClsTransacciones {
         }
     }
 
+    //El registro recién agregado en este contexto, no el último de otro usuario
     private int ultimoDocumento() {
-        return db.tDocumentos.Max(m => m.IdDocumento);
+        return db.tDocumentos.Local.Max(m => m.IdDocumento);
     }
 
+    //El registro recién agregado en este contexto, no el último de otro usuario
     private int ultimaSolicitud() {
-        return db.tSolicitudes.Max(m => m.IdSolicitud);
+        return db.tSolicitudes.Local.Max(m => m.IdSolicitud);
     }
 
     public bool guardarSeguimiento(int idSolicitud, string estatus, string comentarios) {
@@ -851,7 +854,7 @@ public class ClsTransacciones {
 
         eliminarDestinatariosRecordatorios(idRecordatorio);
 
-        string[] lista = usuarios.Split(',');
+        string[] lista = usuarios.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
         for (int i = 0; i < lista.Length; i++) {
             tDestinatariosRecordatorios dbDestinatario = db.tDestinatariosRecordatorios.Create();
             dbDestinatario.IdRecordatorio = idRecordatorio;
@@ -876,8 +879,9 @@ public class ClsTransacciones {
 
     }
 
+    //El registro recién agregado en este contexto, no el último de otro usuario
     private int ultimoRecordatorio() {
-        return db.tRecordatorios.Max(m => m.IdRecordatorio);
+        return db.tRecordatorios.Local.Max(m => m.IdRecordatorio);
     }
 
     public void ActivarDesactivar(int idRecordatorio) {
