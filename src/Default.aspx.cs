@@ -17,9 +17,9 @@ namespace SistemaCtrlDoctos {
         private ClsTransacciones objT = new ClsTransacciones();
 
         protected void Page_Load(object sender, EventArgs e) {
-            if ((Session["IdUsuario"] != null)) {
+            if (Session["IdUsuario"] != null) {
                 string[] datos = objT.infoUsuarioDisplay(Convert.ToInt32(Session["IdUsuario"]));
-                this.lblUsuario.Text = (datos[0] + " - " + datos[1]);
+                this.lblUsuario.Text = datos[0] + " - " + datos[1];
             }
         }
         
@@ -28,7 +28,7 @@ namespace SistemaCtrlDoctos {
                 Response.Redirect("Usuarios.aspx");
             }
             else {
-                ScriptManager.RegisterStartupScript(this.Page, this.GetType(), "alert", "alert(\'Usuario o contraseña incorrectos.\');", true);
+                ScriptManager.RegisterStartupScript(this.Page, this.GetType(), "alert", "alert('Usuario o contraseña incorrectos.');", true);
             }
         }
     }

@@ -35,16 +35,15 @@ namespace SistemaCtrlDoctos {
         private ClsTransacciones objT = new ClsTransacciones();
 
         protected void Page_Load(object sender, EventArgs e) {
-            if (((Session["IdUsuario"] == null) 
-                        || (string.Equals(Session["IdUsuario"].ToString(), string.Empty) == true))) {
+            if (Session["IdUsuario"] == null || string.Equals(Session["IdUsuario"].ToString(), string.Empty)) {
                 Response.Redirect("Default.aspx");
             }
             else {
-                if ((db.tUsuarios.Find(Session["IdUsuario"]).tTiposUsuario.Clave != "RD")) {
+                if (db.tUsuarios.Find(Session["IdUsuario"]).tTiposUsuario.Clave != "RD") {
                     Response.Redirect("Default.aspx");
                 }
             }
-            if ((IsPostBack == false)) {
+            if (!IsPostBack) {
                 this.ddlTiposUsuarios.DataSource = objT.listaTiposUsuario();
                 this.ddlTiposUsuarios.DataTextField = "DescripcionTipoUsuario";
                 this.ddlTiposUsuarios.DataValueField = "IdTipoUsuario";
@@ -60,32 +59,30 @@ namespace SistemaCtrlDoctos {
         public static string[] datosUsuario(int idUsuario) {
             ClsTransacciones objT = new ClsTransacciones();
             //Como en Page_Load, solo un usuario RD
-            if (((HttpContext.Current.Session["IdUsuario"] == null) 
-                        || (objT.infoUsuarioDisplay((int)HttpContext.Current.Session["IdUsuario"])[2] != "RD"))) {
+            if (HttpContext.Current.Session["IdUsuario"] == null || objT.infoUsuarioDisplay((int)HttpContext.Current.Session["IdUsuario"])[2] != "RD") {
                 return null;
             }
             return objT.infoUsuarioEdicion(idUsuario);
         }
         
-        protected void gvUsuarios_RowDataBound(object sender, global::System.Web.UI.WebControls.GridViewRowEventArgs e) {
-            if ((e.Row.RowType == DataControlRowType.DataRow)) {
-                e.Row.Attributes["ondblclick"] = ("return editarUsuario(\'" 
-                            + (e.Row.Cells[0].Text + "\');"));
+        protected void gvUsuarios_RowDataBound(object sender, GridViewRowEventArgs e) {
+            if (e.Row.RowType == DataControlRowType.DataRow) {
+                e.Row.Attributes["ondblclick"] = "return editarUsuario('" + e.Row.Cells[0].Text + "');";
             }
         }
         
         protected void btnGuardar_Click(object sender, EventArgs e) {
             string strMsg;
             
-            if ((objT.usuarioExistente(this.txtNombreUsuario.Text) && (this.txtIdUsuario.Text == "0"))) {
-                strMsg = "alert(\'RFC ya registrado...\');";
+            if (objT.usuarioExistente(this.txtNombreUsuario.Text) && this.txtIdUsuario.Text == "0") {
+                strMsg = "alert('RFC ya registrado...');";
             }
             else {
-                strMsg = ("alert(\'" 
+                strMsg = "alert('" 
                             + (objT.guardarUsuario(Convert.ToInt16(this.txtIdUsuario.Text), 
                                 this.txtNombreCompleto.Text, this.txtNombreUsuario.Text, 
                                 this.txtPassword.Text, Convert.ToInt16(this.ddlTiposUsuarios.SelectedValue), 
-                                this.txtEmail.Text, Convert.ToInt32(this.ddlProcesos.SelectedValue)) ? "Registro guardado exitosamente." : "No se pudo procesar la solicitud.") + "\');");
+                                this.txtEmail.Text, Convert.ToInt32(this.ddlProcesos.SelectedValue)) ? "Registro guardado exitosamente." : "No se pudo procesar la solicitud.") + "');";
             }
             ScriptManager.RegisterStartupScript(this.Page, this.GetType(), "alert", strMsg, true);
             this.gvUsuarios.DataBind();
