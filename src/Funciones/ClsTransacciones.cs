@@ -735,14 +735,14 @@ public class ClsTransacciones {
         return db.tTiposRecordatorios.ToList();
     }
 
-    public string[] infoTipo(int idPagina) {
+    public string[] infoTipo(int idTipo) {
 
-        tTiposRecordatorios dbPagina = db.tTiposRecordatorios.Find(idPagina);
+        tTiposRecordatorios dbTipo = db.tTiposRecordatorios.Find(idTipo);
 
         string[] datos = new string[3];
         for (int i = 0; i < datos.Length; i++) {
-            datos[0] = dbPagina.IdTipoRecordatorio.ToString();
-            datos[1] = dbPagina.Descripcion;
+            datos[0] = dbTipo.IdTipoRecordatorio.ToString();
+            datos[1] = dbTipo.Descripcion;
         }
 
         return datos;
